@@ -9,14 +9,6 @@ using System.Windows.Forms;
 
 namespace Dalvelia.Monitor.Map
 {
-	public delegate void RightMouseDown(Dalvelia.Monitor.Frame.MapObject obj,int x,int y);
-	public delegate void MouseDoubleClick(Dalvelia.Monitor.Frame.MapObject obj);
-	public delegate void ObjectSelected(Dalvelia.Monitor.Frame.MapObject selObject);
-	public delegate void ViewChange(int width,int height);
-	public delegate void OriginChange(int x,int y);
-	public delegate void MapChange(Image img,int width,int height);
-	public delegate void LayerSwitch(string layerKey);
-
 	[Serializable()]
 	public class MapContainer:System.Windows.Forms.Control
 	{
@@ -136,7 +128,7 @@ namespace Dalvelia.Monitor.Map
 			{
 				return;
 			}
-			mapLayer.LayerScale = mapLayer.LayerScale + (float)0.1;
+			mapLayer.LayerScale = Math.Min(5,mapLayer.LayerScale + (float)0.1);
 			this.Invalidate();
 		}
 
@@ -146,7 +138,7 @@ namespace Dalvelia.Monitor.Map
 			{
 				return;
 			}
-			mapLayer.LayerScale = mapLayer.LayerScale - (float)0.1;
+			mapLayer.LayerScale = Math.Max((float)0.1,mapLayer.LayerScale - (float)0.1);
 			this.Invalidate();
 		}
 		public void DispSubDev()
@@ -713,6 +705,14 @@ namespace Dalvelia.Monitor.Map
 		}
 		public void GetMapImage(ref Image img,ref int width,ref int height,ref int x,ref int y)
 		{
+			if(mapLayer != null)
+			{
+				img = mapLayer.DynaImage;
+				width = mapLayer.Width;
+				height = mapLayer.Height;
+				x = (int)mapLayer.LayerOrignPos.X;
+				y = (int)mapLayer.LayerOrignPos.Y;
+			}
 		}
 		
 			

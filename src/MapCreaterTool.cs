@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
 using Dalvelia.Monitor.Frame;
-using Dalvelia.Monitor.Frame.Global;
 
 namespace Dalvelia.Monitor.Map
 {

@@ -16,6 +16,31 @@ namespace Dalvelia.Monitor.Map
 	public class MapLayer : ISerializable
 	{	
 		public event ObjectDelete OnObjectDelete;
+
+		public MapLayer(string key,string name)
+		{
+			this.key = key;
+			this.name = name;
+			this.arObject = new ArrayList();
+			this.scaling = 1;
+			this.bFirst = true;
+			this.layerWidth = 800;
+			this.layerHeight = 600;
+		}
+
+		public MapLayer(SerializationInfo info, StreamingContext context)
+		{
+			layerWidth = info.GetInt32("LayerWidth");
+			layerHeight = info.GetInt32("LayerHeight");
+			color = (Color)info.GetValue("LayerColor",typeof(Color));
+			backImage = (Image)info.GetValue("LayerImage",typeof(Image));
+			arObject = (ArrayList)info.GetValue("LayerArObject",typeof(ArrayList));
+			name = info.GetString("LayerName");
+			key = info.GetString("LayerKey");
+			imgScale = info.GetInt32("LayerImageScale");
+			scaling = 1;
+			bFirst = true;
+		}
 	
 		public Color BackColor
 		{
@@ -292,8 +317,8 @@ namespace Dalvelia.Monitor.Map
 		#endregion
 		#region 地图对象回调函数
 		/// <summary>
-		/// There is no matching deserializing constructor here, and scale, origin and image scale
-		/// are not saved.
+		/// Scale and origin are view state and are not saved: a loaded layer starts at scale 1 and
+		/// LoadFromStream centres it again.
 		/// </summary>
 		public void GetObjectData(SerializationInfo info, StreamingContext context)
 		{
@@ -304,6 +329,7 @@ namespace Dalvelia.Monitor.Map
 			info.AddValue("LayerArObject",arObject) ;
 			info.AddValue("LayerName",this.LayerName) ;
 			info.AddValue("LayerKey",this.LayerKey) ;
+			info.AddValue("LayerImageScale",imgScale) ;
 		}
 
 		/// <summary>
@@ -447,7 +473,7 @@ namespace Dalvelia.Monitor.Map
 
 				// Object bounds are turned into view coordinates so they can be tested against the
 				// visible rect.
-				obj.GetRealRect(ref x1,ref y1,ref x2,ref y2);
+				obj.GetRealRect(out x1,out y1,out x2,out y2);
 
 				obj.WindowToView(x1,y1,ref cx1,ref cy1);
 				obj.WindowToView(x2,y2,ref cx2,ref cy2);
