@@ -30,16 +30,24 @@ namespace Dalvelia.Monitor.Map
 
 		public MapLayer(SerializationInfo info, StreamingContext context)
 		{
-			layerWidth = info.GetInt32("LayerWidth");
-			layerHeight = info.GetInt32("LayerHeight");
-			color = (Color)info.GetValue("LayerColor",typeof(Color));
-			backImage = (Image)info.GetValue("LayerImage",typeof(Image));
-			arObject = (ArrayList)info.GetValue("LayerArObject",typeof(ArrayList));
-			name = info.GetString("LayerName");
-			key = info.GetString("LayerKey");
-			imgScale = info.GetInt32("LayerImageScale");
-			scaling = 1;
-			bFirst = true;
+			this.layerWidth = info.GetInt32("LayerWidth");
+			this.layerHeight = info.GetInt32("LayerHeight");
+			this.color = (Color)info.GetValue("LayerColor",typeof(Color));
+			this.backImage = (Image)info.GetValue("LayerImage",typeof(Image));
+			this.arObject = (ArrayList)info.GetValue("LayerArObject",typeof(ArrayList));
+			this.name = info.GetString("LayerName");
+			this.key = info.GetString("LayerKey");
+			this.imgScale = info.GetInt32("LayerImageScale");
+			this.scaling = 1;
+			this.bFirst = true;
+		}
+
+		//图元保存时的比例和原点作废，读出后取本层的
+		[OnDeserialized]
+		private void OnDeserialized(StreamingContext context)
+		{
+			this.LayerScale = scaling;
+			this.LayerOrignPos = orignPos;
 		}
 	
 		public Color BackColor

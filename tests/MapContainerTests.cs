@@ -236,10 +236,11 @@ namespace Dalvelia.Monitor.Map.Tests
 			using (MapFixture f = new MapFixture())
 			{
 				f.Map.SetInterface(new TestMap(),null,null);
-				MapObject obj = f.Draw(10,10,110,60);
-				MapObject child = f.Draw(150,10,200,60);
+				f.Map.SetAttrib("L1",200,100,null,Color.White,0);
+				MapObject obj = f.Draw(110,110,210,160);
+				MapObject child = f.Draw(250,110,300,160);
 				obj.AddSubObject(child);
-				f.Select(50,30);
+				f.Select(150,130);
 				f.Map.DrawPen = new Pen(Color.Red);
 				f.Map.Copy();
 				f.Map.Parse();
@@ -247,11 +248,13 @@ namespace Dalvelia.Monitor.Map.Tests
 				Assert.Equal(3,all.Count);
 				MapObject copy = (MapObject)all[2];
 				Assert.Equal(42,copy.ObjectId);
+				Assert.False(copy.PointInObject(new Point(111,111)));
+				Assert.True(copy.PointInObject(new Point(113,113)));
 				Assert.Equal(MapFixture.Bounds(obj),MapFixture.Bounds(copy));
 				Assert.Equal(Color.Red.ToArgb(),copy.DrawPen.Color.ToArgb());
 				Assert.False(copy.HasChild);
 				Assert.Null(copy.ParentObj);
-				f.Select(175,30);
+				f.Select(275,130);
 				f.Map.Cut();
 				Assert.Equal(new object[] { obj,copy },f.Map.GetObjects().ToArray());
 			}
@@ -312,6 +315,7 @@ namespace Dalvelia.Monitor.Map.Tests
 				f.Map.DrawPen = new Pen(Color.Red,2);
 				f.Map.DrawBrush = new SolidBrush(Color.Blue);
 				child.Hint = "pump";
+				f.Map.ZoomOut();
 				f.Map.GoToMapLayer("L1");
 				f.Draw(20,20,60,60);
 				MemoryStream stream = new MemoryStream();
@@ -334,6 +338,7 @@ namespace Dalvelia.Monitor.Map.Tests
 				Assert.Equal(new object[] { Color.Red.ToArgb(),Color.Blue.ToArgb(),"pump",1 },
 					new object[] { loaded.DrawPen.Color.ToArgb(),((SolidBrush)loaded.DrawBrush).Color.ToArgb(),loaded.Hint,loaded.ParentObj.ObjectId });
 				Assert.Contains(loaded,loaded.ParentObj.subObjArray.ToArray());
+				Assert.True(loaded.PointInObject(new Point(190,35)));
 				f.Paint();
 				f.Map.SetMapTool(new MapSelectOneTool());
 				f.Drag(175,35,185,45);

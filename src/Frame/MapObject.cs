@@ -422,7 +422,6 @@ namespace Dalvelia.Monitor.Frame
 		{
 			drawPen = new Pen(penColor,penWidth);
 			drawBrush = new SolidBrush(brushColor);
-			objScale = 1;
 		}
 		#endregion
 
@@ -436,9 +435,7 @@ namespace Dalvelia.Monitor.Frame
 		private bool isSelected;
 		//两个角点（地图坐标）
 		private PointF[] points = new PointF[2];
-		[NonSerialized]
 		private PointF objOrignPos;
-		[NonSerialized]
 		private float objScale = 1;
 		[NonSerialized]
 		private Pen drawPen = new Pen(Color.Black);
