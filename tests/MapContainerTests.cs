@@ -266,10 +266,7 @@ namespace Dalvelia.Monitor.Map.Tests
 			using (MapFixture f = new MapFixture())
 			{
 				MapObject parent = f.Draw(10,10,110,60);
-				f.Map.SetSelObject(parent);
-				f.Map.IsSubObj = true;
-				f.Map.bSetChildObj = true;
-				MapObject child = f.Draw(150,10,200,60);
+				MapObject child = f.DrawChild(parent,150,10,200,60);
 				Assert.Same(parent,child.ParentObj);
 				Assert.False(f.Map.IsSubObj);
 				MapObject other = f.Draw(250,10,300,60);
@@ -307,10 +304,7 @@ namespace Dalvelia.Monitor.Map.Tests
 				f.Map.CreateMapLayer("L2","Layer 2");
 				f.Map.SetAttrib("L2",1000,800,new Bitmap(8,8),Color.Blue,1);
 				MapObject parent = f.Draw(10,10,110,60);
-				f.Map.SetSelObject(parent);
-				f.Map.IsSubObj = true;
-				f.Map.bSetChildObj = true;
-				MapObject child = f.Draw(150,10,200,60);
+				MapObject child = f.DrawChild(parent,150,10,200,60);
 				f.Map.SetSelObject(child);
 				f.Map.DrawPen = new Pen(Color.Red,2);
 				f.Map.DrawBrush = new SolidBrush(Color.Blue);

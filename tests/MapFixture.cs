@@ -75,6 +75,14 @@ namespace Dalvelia.Monitor.Map.Tests
 			return (MapObject)this.Map.GetObjects()[this.Map.GetObjects().Count - 1];
 		}
 
+		public MapObject DrawChild(MapObject parent,int x1,int y1,int x2,int y2)
+		{
+			this.Map.SetSelObject(parent);
+			this.Map.IsSubObj = true;
+			this.Map.bSetChildObj = true;
+			return this.Draw(x1,y1,x2,y2);
+		}
+
 		public MapSelectOneTool Select(int x,int y)
 		{
 			MapSelectOneTool tool = new MapSelectOneTool();
