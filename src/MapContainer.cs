@@ -154,7 +154,7 @@ namespace Dalvelia.Monitor.Map
 			if (this.selObject != null)
 			{
 				DataObject theData = new DataObject(frm.Name, this.selObject);
-				Clipboard.SetDataObject(theData, false);
+				Clipboard.SetDataObject(theData, true);
 
 			}
 		}
@@ -174,10 +174,10 @@ namespace Dalvelia.Monitor.Map
 				pointf.Y += 2;
 				obj.ObjOrignPos = pointf;
 				obj.ObjectId = iMap.CurrentObjId;
-				this.addObject(obj);
 				if(obj.subObjArray != null)
 					obj.subObjArray.Clear();
 				obj.ParentObj = null;
+				this.addObject(obj);
 				this.SetInterface(iMap,iResource,iDBEngine);
 				this.attribChanged = true;
 				this.Invalidate();
@@ -294,6 +294,7 @@ namespace Dalvelia.Monitor.Map
 					//没有子元素，删除当前元素
 					mapLayer.DeleteCurrentObj(selObject);
 				}
+				this.selObject = null;
 				this.attribChanged = true;
 				this.Invalidate();
 			}
@@ -624,6 +625,8 @@ namespace Dalvelia.Monitor.Map
 			Brush brush = new SolidBrush(Color.Gray);
 			grap.FillRectangle(brush,0,0,this.navWidth,this.navHeight);
 			grap.DrawImage(this.mapLayer.DynaImage,imgLeft,imgTop,imgWidth,imgHeight);
+			brush.Dispose();
+			grap.Dispose();
 			return img;
 		}
 		public void GetAttrib(string key,ref int width,ref int height,ref Image img,ref Color backcolor,ref int imgStyle)
@@ -686,7 +689,9 @@ namespace Dalvelia.Monitor.Map
 				{
 					mapLayer  = l;
 					mapLayer.bFirst = true;
-					mapLayer.Draw(this.CreateGraphics(),new Rectangle(0,0,l.Width,l.Height),this.Width,this.Height,this.editStatus);
+					Graphics graph = this.CreateGraphics();
+					mapLayer.Draw(graph,new Rectangle(0,0,l.Width,l.Height),this.Width,this.Height,this.editStatus);
+					graph.Dispose();
 					ret = true;
 					break;
 				}
@@ -727,6 +732,10 @@ namespace Dalvelia.Monitor.Map
 		public bool RenameMapLayerID(string oldKey,string newKey)
 		{
 			MapLayer layer = (MapLayer)this.mapData.htLayers[oldKey];
+			if(mapData.htLayers.ContainsKey(newKey))
+			{
+				return false;
+			}
 			try
 			{
 				layer.LayerKey = newKey;
@@ -842,7 +851,7 @@ namespace Dalvelia.Monitor.Map
 			{
 				mapLayer.Draw(e.Graphics,e.ClipRectangle,this.Width,this.Height,editStatus);
 			}
-			if(attribChanged)
+			if(attribChanged && mapLayer != null)
 			{
 				if(this.OnMapChange != null)
 				{
@@ -920,6 +929,7 @@ namespace Dalvelia.Monitor.Map
 			try
 			{
 			IFormatter formatter = new BinaryFormatter();
+			formatter.Binder = new MapDataBinder();
 			mapData = (MapData) formatter.Deserialize(stream);
 			//重设越限显示地图中元素的是否显示的属性
 			//1.设置idlayer
@@ -1060,7 +1070,7 @@ namespace Dalvelia.Monitor.Map
 			//非编辑状态下跳过
 			if(!this.editStatus)
 			{
-				return true;
+				return base.ProcessCmdKey(ref msg,keyData);
 			}
 			if(Keys.Delete == keyData)
 			{
@@ -1094,7 +1104,13 @@ namespace Dalvelia.Monitor.Map
 					selObject.MoveTo(-step,0);
 				}
 			}
-			return true;
+			//只有删除键和方向键由地图处理，其他键交给窗体
+			Keys arrow = keyData & ~Keys.Control;
+			if(Keys.Delete == keyData || Keys.Up == arrow || Keys.Down == arrow || Keys.Right == arrow || Keys.Left == arrow)
+			{
+				return true;
+			}
+			return base.ProcessCmdKey(ref msg,keyData);
 		}
 		//register and call processcmd function
 		//设置当前选择项目，用于按钮操作的时候设置当前选择的对象

@@ -72,10 +72,11 @@ namespace Dalvelia.Monitor.Map
 			set
 			{
 				// Rebuilds the cached bitmap only when one exists, so an unrendered layer stays
-				// lazy until Draw.
+				// lazy until Draw; the new one is drawn on the next Draw.
 				layerWidth = value;
 				if (clientBmp != null)
 				{
+					bFirst = true;
 					clientBmp.Dispose();
 					clientBmp = new Bitmap(layerWidth,layerHeight);
 				}
@@ -92,6 +93,7 @@ namespace Dalvelia.Monitor.Map
 				layerHeight = value;
 				if (clientBmp != null)
 				{
+					bFirst = true;
 					clientBmp.Dispose();
 					clientBmp = new Bitmap(layerWidth,layerHeight);
 				}
@@ -388,9 +390,11 @@ namespace Dalvelia.Monitor.Map
 						{
 							DeleteDrawObj(item);
 						}
+						// A child deleted above with its own children has been reported already.
+						bool onLayer = arObject.Contains(item);
 						arObject.Remove(item);
 						obj.subObjArray.Remove(item);
-						if (OnObjectDelete != null)
+						if (OnObjectDelete != null && onLayer)
 						{
 							OnObjectDelete(item);
 						}
@@ -447,6 +451,7 @@ namespace Dalvelia.Monitor.Map
 					obj = (MapObject)arObject[i];
 					obj.Draw(graphic);
 				}
+				graphic.Dispose();
 			}			
 			
 			Brush brush = new SolidBrush(color);

@@ -32,6 +32,7 @@ namespace Dalvelia.Monitor.Map.Tests
 				Assert.NotNull(img);
 				f.Map.RenameMapLayer("L2","Second");
 				Assert.True(f.Map.RenameMapLayerID("L2","K2"));
+				Assert.False(f.Map.RenameMapLayerID("K2","L1"));
 				Assert.Equal(new string[] { "K2:Second","L1:Layer 1" },Sorted(f.Map.GetLayerInfo()));
 				f.Map.SetAttrib("K2",500,400,new Bitmap(4,4),Color.Blue,1);
 				int w = 0,h = 0,style = 0;
@@ -47,6 +48,9 @@ namespace Dalvelia.Monitor.Map.Tests
 				Assert.True(f.Map.DelMapLayer("L1"));
 				Assert.Equal(new string[] { "K2:Second" },f.Map.GetLayerInfo());
 				Assert.Equal(new PointF(-30,-40),f.Map.OrignPos);
+				f.Map.OnMapChange += (image,width,height) => {};
+				f.Map.GoToMapLayer("none");
+				f.Invoke("OnPaint",typeof(PaintEventArgs),new PaintEventArgs(f.Map.CreateGraphics(),f.Map.ClientRectangle));
 			}
 		}
 
@@ -84,8 +88,9 @@ namespace Dalvelia.Monitor.Map.Tests
 				Assert.Equal(new float[] { 40,30,140,80 },MapFixture.Bounds(obj));
 				f.Drag(140,80,150,100);
 				Assert.Equal(new float[] { 40,30,150,100 },MapFixture.Bounds(obj));
-				f.Key(Keys.Up);
+				Assert.True(f.Key(Keys.Up));
 				f.Key(Keys.Control | Keys.Right);
+				Assert.False(f.Key(Keys.Control | Keys.S));
 				Assert.Equal(new float[] { 45,29,155,99 },MapFixture.Bounds(obj));
 				f.Key(Keys.Delete);
 				Assert.Empty(f.Map.GetObjects());
@@ -247,6 +252,7 @@ namespace Dalvelia.Monitor.Map.Tests
 				ArrayList all = f.Map.GetObjects();
 				Assert.Equal(3,all.Count);
 				MapObject copy = (MapObject)all[2];
+				Assert.NotSame(obj,copy);
 				Assert.Equal(42,copy.ObjectId);
 				Assert.False(copy.PointInObject(new Point(111,111)));
 				Assert.True(copy.PointInObject(new Point(113,113)));
@@ -424,7 +430,7 @@ namespace Dalvelia.Monitor.Map.Tests
 				f.Mouse("MouseDown",50,30,MouseButtons.Right);
 				f.Invoke("OnDoubleClick",typeof(EventArgs),EventArgs.Empty);
 				Assert.Equal(new object[] { obj,obj,obj },new object[] { selected,right,twice });
-				f.Key(Keys.Left);
+				Assert.False(f.Key(Keys.Left));
 				f.Drag(150,100,250,200);
 				Assert.Equal(new float[] { 10,10,110,60 },MapFixture.Bounds(obj));
 				Assert.Single(f.Map.GetObjects());

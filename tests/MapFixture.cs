@@ -48,9 +48,9 @@ namespace Dalvelia.Monitor.Map.Tests
 			typeof(Control).GetMethod(name,BindingFlags.Instance | BindingFlags.NonPublic,null,new Type[] { argType },null).Invoke(this.Map,new object[] { arg });
 		}
 
-		public void Key(Keys keys)
+		public bool Key(Keys keys)
 		{
-			typeof(MapContainer).GetMethod("ProcessCmdKey",BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this.Map,new object[] { new Message(),keys });
+			return (bool)typeof(MapContainer).GetMethod("ProcessCmdKey",BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this.Map,new object[] { new Message(),keys });
 		}
 
 		public static float[] Bounds(MapObject obj)
