@@ -21,8 +21,8 @@ namespace Dalvelia.Monitor.Map
 		private int navWidth = 200;
 		private int navHeight = 150;
 		private bool attribChanged = false;
-		//for formater
-		System.Windows.Forms.DataFormats.Format frm=System.Windows.Forms.DataFormats.GetFormat("Lady");
+		//剪贴板中图元的格式
+		System.Windows.Forms.DataFormats.Format clipboardFormat=System.Windows.Forms.DataFormats.GetFormat("Lady");
 		//一组 MapLayer
 		private MapData mapData = new MapData();
 		private MapLayer mapLayer = null;
@@ -153,7 +153,7 @@ namespace Dalvelia.Monitor.Map
 		{
 			if (this.selObject != null)
 			{
-				DataObject theData = new DataObject(frm.Name, this.selObject);
+				DataObject theData = new DataObject(clipboardFormat.Name, this.selObject);
 				Clipboard.SetDataObject(theData, true);
 
 			}
@@ -168,7 +168,7 @@ namespace Dalvelia.Monitor.Map
 			try
 			{
 				IDataObject iData = Clipboard.GetDataObject();
-				Dalvelia.Monitor.Frame.MapObject obj= (Dalvelia.Monitor.Frame.MapObject) (iData.GetData(frm.Name));
+				Dalvelia.Monitor.Frame.MapObject obj= (Dalvelia.Monitor.Frame.MapObject) (iData.GetData(clipboardFormat.Name));
 				System.Drawing.PointF pointf = obj.ObjOrignPos;
 				pointf.X += 2;
 				pointf.Y += 2;
