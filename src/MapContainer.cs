@@ -128,7 +128,7 @@ namespace Dalvelia.Monitor.Map
 			{
 				return;
 			}
-			mapLayer.LayerScale = Math.Min(5,mapLayer.LayerScale + (float)0.1);
+			mapLayer.LayerScale = Math.Min(5,mapLayer.LayerScale + 0.1f);
 			this.Invalidate();
 		}
 
@@ -138,7 +138,7 @@ namespace Dalvelia.Monitor.Map
 			{
 				return;
 			}
-			mapLayer.LayerScale = Math.Max((float)0.1,mapLayer.LayerScale - (float)0.1);
+			mapLayer.LayerScale = Math.Max(0.1f,mapLayer.LayerScale - 0.1f);
 			this.Invalidate();
 		}
 		public void DispSubDev()
@@ -607,20 +607,20 @@ namespace Dalvelia.Monitor.Map
 			Graphics grap = Graphics.FromImage(img);
 			if(mapLayer.Width<this.Width && mapLayer.Height>=this.Height)
 			{
-				imgLeft = (int)(mapLayer.LayerOrignPos.X*((float)navWidth/(float)Width));
-				imgWidth = (int)(mapLayer.Width*((float)navWidth/(float)Width));
+				imgLeft = (int)(mapLayer.LayerOrignPos.X*((float)navWidth/Width));
+				imgWidth = (int)(mapLayer.Width*((float)navWidth/Width));
 			}	
 			else if(mapLayer.Width > this.Width && mapLayer.Height < this.Height)
 			{
-				imgTop = (int)(mapLayer.LayerOrignPos.Y*((float)navHeight/(float)Height));
-				imgHeight = (int)(mapLayer.Height*((float)navHeight/(float)Height));
+				imgTop = (int)(mapLayer.LayerOrignPos.Y*((float)navHeight/Height));
+				imgHeight = (int)(mapLayer.Height*((float)navHeight/Height));
 			}
 			else if(mapLayer.Width<this.Width && mapLayer.Height<this.Height)
 			{
-				imgLeft = (int)(mapLayer.LayerOrignPos.X*((float)navWidth/(float)Width));
-				imgTop = (int)(mapLayer.LayerOrignPos.Y*((float)navHeight/(float)Height));
-				imgWidth = (int)(mapLayer.Width*((float)navWidth/(float)Width));
-				imgHeight = (int)(mapLayer.Height*((float)navHeight/(float)Height));
+				imgLeft = (int)(mapLayer.LayerOrignPos.X*((float)navWidth/Width));
+				imgTop = (int)(mapLayer.LayerOrignPos.Y*((float)navHeight/Height));
+				imgWidth = (int)(mapLayer.Width*((float)navWidth/Width));
+				imgHeight = (int)(mapLayer.Height*((float)navHeight/Height));
 			}
 			Brush brush = new SolidBrush(Color.Gray);
 			grap.FillRectangle(brush,0,0,this.navWidth,this.navHeight);
