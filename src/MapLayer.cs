@@ -476,8 +476,6 @@ namespace Dalvelia.Monitor.Map
 				}
 				
 			}
-			int j = 0;
-
 			for (i = 0; i < arObject.Count;i++)
 			{
 				obj = (MapObject)arObject[i];
@@ -497,7 +495,6 @@ namespace Dalvelia.Monitor.Map
 				if (rect.IntersectsWith(rectSel))//如果该图元在界面显示内部
 				{
 					obj.Draw(graph);
-					j++;
 				}
 			}
 
