@@ -9,7 +9,7 @@ using Xunit;
 namespace Dalvelia.Monitor.Map.Tests
 {
 	/// <summary>
-	/// One test a job of the jobs list, in its order, each through a shown MapContainer.
+	/// One test for each of the container's features, each through a shown MapContainer.
 	/// </summary>
 	public class MapContainerTests
 	{

@@ -5,7 +5,7 @@ using Xunit;
 namespace Dalvelia.Monitor.Map.Tests
 {
 	/// <summary>
-	/// The factory's and the layer's rules that the jobs rest on.
+	/// The factory's and the layer's rules that the container's features rest on.
 	/// </summary>
 	public class RuleTests
 	{
